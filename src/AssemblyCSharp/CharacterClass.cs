@@ -4,6 +4,31 @@ using System.Collections.Generic;
 
 
 
+    public enum Range
+    {
+        Withdrawn,
+        Disabled,
+        Ranged,
+        Melee
+    };
+
+    public enum AI_Mood
+    {
+        Neutral,
+        Aggressive,
+        Passive
+    };
+
+    public enum AI_Focus
+    {
+        Melee,
+        Ranged
+    };
+
+    public enum CombatStatus
+    {
+    };
+
     public struct Skill
     {
         public string Name;

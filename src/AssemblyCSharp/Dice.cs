@@ -164,7 +164,7 @@ using UnityEngine;
             } while (crit);
 
 
-            r.value = total;
+            r.value = total + pips;
             return r;
         }
     }

@@ -1,6 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+    public enum CanDead
+    {
+        No,
+        Only
+    };
+
     public class InventoryItemClass
     {
         public string Name;

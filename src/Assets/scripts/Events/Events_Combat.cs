@@ -351,12 +351,12 @@ public class Events_Combat : SceneEvents
                     neg = -field_width / 10.5f;
                     party[currentPartyMember].CurrentRange = Range.Withdrawn;
                 }
-                else if (clickedOption == 1.2)
+                else if (clickedOption == 1.3)
                 {
                     neg = 0;
                     party[currentPartyMember].CurrentRange = Range.Ranged;
                 }
-                else if (clickedOption == 1.3)
+                else if (clickedOption == 1.2)
                 {
                     neg = field_width / 6f;
                     party[currentPartyMember].CurrentRange = Range.Melee;
@@ -574,7 +574,7 @@ public class Events_Combat : SceneEvents
             if (setSpecialEffectAnimationInProgress && !SpecialEffectAnimationInProgress)
             {
                 setSpecialEffectAnimationInProgress = false;
-                if (party[currentPartyMember].BodyPoints <= 0 || SpecialClass.ListContainsSpecial(party[currentPartyMember].AffectedBySpecials, "Stunned"))
+                if (party[currentPartyMember].BodyPoints <= 0 || party[currentPartyMember].isAffectedBy("Stunned"))
                 {
                     Debug.Log("stunned!");
                     if (party[currentPartyMember].BodyPoints <= 0)
@@ -632,11 +632,11 @@ public class Events_Combat : SceneEvents
                     {
                         c.previousBodyPoints = c.BodyPoints;
                     }
-                    else if (c.BodyPoints > 0 && !SpecialClass.ListContainsSpecial(c.AffectedBySpecials, "Stunned") && ani.GetInteger("state") != 2)//alive and not stunned
+                    else if (c.BodyPoints > 0 && !c.isAffectedBy("Stunned") && ani.GetInteger("state") != 2)//alive and not stunned
                     {
                         ani.SetInteger("state", 0);
                     }
-                    else if(c.BodyPoints > 0 && SpecialClass.ListContainsSpecial(c.AffectedBySpecials, "Stunned"))// stunned
+                    else if(c.BodyPoints > 0 && c.isAffectedBy("Stunned"))// stunned
                     {
                         ani.SetInteger("state", 5);
                     }
@@ -1047,7 +1047,7 @@ public class Events_Combat : SceneEvents
     {
         Range r = party[currentPartyMember].CurrentRange;
         string name = "" + party[currentPartyMember].Name;
-        if (SpecialClass.ListContainsSpecial(party[currentPartyMember].AffectedBySpecials, "Stunned"))
+        if (party[currentPartyMember].isAffectedBy("Stunned"))
         {
             lbl_Title.text = name + " is stunned...";
         }
