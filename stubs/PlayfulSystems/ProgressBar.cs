@@ -20,27 +20,30 @@ public class ProgressBarPro : MonoBehaviour
 {
     const float SecondsForWholeBar = 0.5f;
 
+    float from = 1;
     float target = 1;
-    public float Value = 1;
+    float startedAt;
     public bool animateBar = true;
 
     public void SetValue(float value, bool skipAnimation = false)
     {
+        from = !animateBar || skipAnimation ? value : Value;
         target = value;
-        if (!animateBar || skipAnimation)
+        startedAt = Time.time;
+    }
+
+    // The value shown: it moves to the new value at a whole bar each SecondsForWholeBar.
+    public float Value
+    {
+        get
         {
-            Value = value;
+            float moved = (Time.time - startedAt) / SecondsForWholeBar;
+            return Mathf.Abs(target - from) <= moved ? target : from + (target > from ? moved : -moved);
         }
     }
 
     public bool IsAnimating()
     {
         return Value != target;
-    }
-
-    void Update()
-    {
-        float step = Time.deltaTime / SecondsForWholeBar;
-        Value = Mathf.Abs(target - Value) <= step ? target : Value + (target > Value ? step : -step);
     }
 }

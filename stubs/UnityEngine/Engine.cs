@@ -105,24 +105,30 @@ namespace UnityEngine
             for (float t = 0; t < seconds && !Quitting; t += 1f / 30f) Frame();
         }
 
+        // Exits go before enters, as the pointer leaves one object for another.
         static void Pointer()
         {
             Vector2 mouse = Input.mousePosition;
-            foreach (Behaviour b in behaviours.ToArray())
+            List<Behaviour> over = behaviours.FindAll(b => Live(b) && b.transform is RectTransform r && r.Holds(mouse));
+            foreach (Behaviour b in new List<Behaviour>(pointerInside))
             {
-                bool inside = Live(b) && b.transform is RectTransform r && r.Holds(mouse);
-                if (inside && pointerInside.Add(b) && b is IPointerEnterHandler enter) enter.OnPointerEnter(new PointerEventData());
-                if (!inside && pointerInside.Remove(b) && b is IPointerExitHandler exit) exit.OnPointerExit(new PointerEventData());
+                if (!over.Contains(b) && pointerInside.Remove(b) && b is IPointerExitHandler exit) exit.OnPointerExit(new PointerEventData());
+            }
+            foreach (Behaviour b in over)
+            {
+                if (pointerInside.Add(b) && b is IPointerEnterHandler enter) enter.OnPointerEnter(new PointerEventData());
             }
             if (Camera.main == null) return;
             Vector3 world = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            foreach (GameObject g in objects.ToArray())
+            List<GameObject> under = objects.FindAll(g => g.activeInHierarchy && g.GetComponent<SpriteRenderer>() != null && g.GetComponent<SpriteRenderer>().bounds.Contains(world));
+            foreach (GameObject g in new List<GameObject>(mouseInside))
             {
-                SpriteRenderer sprite = g.GetComponent<SpriteRenderer>();
-                bool inside = sprite != null && g.activeInHierarchy && sprite.bounds.Contains(world);
-                if (inside && mouseInside.Add(g)) SendAll(g, "OnMouseEnter");
-                if (!inside && mouseInside.Remove(g)) SendAll(g, "OnMouseExit");
-                if (inside && Input.GetMouseButtonUp(0)) SendAll(g, "OnMouseUp");
+                if (!under.Contains(g) && mouseInside.Remove(g)) SendAll(g, "OnMouseExit");
+            }
+            foreach (GameObject g in under)
+            {
+                if (mouseInside.Add(g)) SendAll(g, "OnMouseEnter");
+                if (Input.GetMouseButtonUp(0)) SendAll(g, "OnMouseUp");
             }
         }
 

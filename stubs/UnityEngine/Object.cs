@@ -202,10 +202,11 @@ namespace UnityEngine
         }
     }
 
-    // A UI object's position is in screen pixels; its pivot is its centre.
+    // A UI object's position is in screen pixels, at its pivot (0..1 across its size).
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
@@ -215,7 +216,7 @@ namespace UnityEngine
 
         public Rect rect
         {
-            get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); }
+            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
         }
 
         // bottom left, top left, top right, bottom right
@@ -231,8 +232,8 @@ namespace UnityEngine
 
         internal bool Holds(Vector2 point)
         {
-            Vector3 p = position;
-            return Mathf.Abs(point.x - p.x) <= sizeDelta.x / 2 && Mathf.Abs(point.y - p.y) <= sizeDelta.y / 2;
+            Vector2 p = (Vector2)position + new Vector2(rect.x, rect.y);
+            return point.x >= p.x && point.x <= p.x + sizeDelta.x && point.y >= p.y && point.y <= p.y + sizeDelta.y;
         }
     }
 }
