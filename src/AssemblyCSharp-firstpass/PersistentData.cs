@@ -32,6 +32,13 @@ public class PersistentData : MonoBehaviour {
                 _instance.InventoryItems.Add(new InventoryItemClass("Item7", 2));
                 _instance.InventoryItems.Add(new InventoryItemClass("Item8", 6));
                 _instance.InventoryItems.Add(new InventoryItemClass("Item9", 5));
+
+                _instance.WeaponList = new Dictionary<string, WeaponClass>();
+                _instance.WeaponList.Add("", new WeaponClass());
+                _instance.WeaponList.Add("Knife", new WeaponClass("Knife", "A switchblade. Its cuts bleed.", "MeleeEdged", "1D1", "Bleed"));
+                _instance.WeaponList.Add("Pipe", new WeaponClass("Pipe", "A length of lead pipe.", "MeleeBlunt", "1D2"));
+                _instance.WeaponList.Add("Pistol", new WeaponClass("Pistol", "A cheap revolver.", "SmallGuns", "2D2"));
+                _instance.WeaponList.Add("Brick", new WeaponClass("Brick", "Thrown hard enough, it stuns.", "Throwing", "1D0", "Stunned"));
                 
 
             }

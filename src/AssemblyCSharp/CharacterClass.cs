@@ -281,6 +281,7 @@ using System.Collections.Generic;
                     string s = rowColumns[j].Trim();
 
                     if (header.Equals("NAME")) myList[index].Name = s;
+                    else if (header.Equals("UID")) myList[index].UID = s;
                     else if (header.Equals("ACTIVE")) myList[index].Active = s.Equals("1");
                     else if (header.Equals("ISENEMY")) myList[index].IsEnemy = s.Equals("1");
                     else if (header.Equals("BODYPOINTS")) myList[index].BodyPoints = string.IsNullOrEmpty(s) ? 0 : int.Parse(s);
@@ -325,6 +326,9 @@ using System.Collections.Generic;
 
 
                 }
+                myList[index].EquippedWeaponRange = PersistentData.Instance.WeaponList[myList[index].WeaponRange];
+                myList[index].EquippedWeaponMelee = PersistentData.Instance.WeaponList[myList[index].WeaponMelee];
+                myList[index].EquippedWeaponThrow = PersistentData.Instance.WeaponList[myList[index].WeaponThrow];
 
 
 

@@ -67,6 +67,53 @@ public class Events_Combat : SceneEvents
     private bool clicked;
     private bool animatingWhosOnFirst = false;
 
+    public TextAsset CombatantsCSV;
+
+    void Start()
+    {
+        hb = GameObject.Find("hb").GetComponent<ProgressBarPro>();
+        optionPosition = GameObject.Find("optionPosition").GetComponent<MouseHover>();
+        optionAttack = GameObject.Find("optionAttack").GetComponent<MouseHover>();
+        optionSpecial = GameObject.Find("optionSpecial").GetComponent<MouseHover>();
+        optionItem = GameObject.Find("optionItem").GetComponent<MouseHover>();
+        optionDefend = GameObject.Find("optionDefend").GetComponent<MouseHover>();
+        rightOption_Attack1 = GameObject.Find("rightOption_Attack1").GetComponent<MouseHover>();
+        rightOption_Attack2 = GameObject.Find("rightOption_Attack2").GetComponent<MouseHover>();
+        rightOption_Attack3 = GameObject.Find("rightOption_Attack3").GetComponent<MouseHover>();
+        rightOption_Withdraw = GameObject.Find("rightOption_Withdraw").GetComponent<MouseHover>();
+        rightOption_Melee = GameObject.Find("rightOption_Melee").GetComponent<MouseHover>();
+        rightOption_Ranged = GameObject.Find("rightOption_Ranged").GetComponent<MouseHover>();
+        rightOption_Special1 = GameObject.Find("rightOption_Special1").GetComponent<MouseHover>();
+        rightOption_Special2 = GameObject.Find("rightOption_Special2").GetComponent<MouseHover>();
+        rightOption_Special3 = GameObject.Find("rightOption_Special3").GetComponent<MouseHover>();
+        rightOption_Item1 = GameObject.Find("rightOption_Item1").GetComponent<MouseHover>();
+        rightOption_Item2 = GameObject.Find("rightOption_Item2").GetComponent<MouseHover>();
+        rightOption_Item3 = GameObject.Find("rightOption_Item3").GetComponent<MouseHover>();
+        rightOption_Item4 = GameObject.Find("rightOption_Item4").GetComponent<MouseHover>();
+        rightOption_Item5 = GameObject.Find("rightOption_Item5").GetComponent<MouseHover>();
+        rightOption_ChangePosition = GameObject.Find("rightOption_ChangePosition");
+        rightOption_Attack = GameObject.Find("rightOption_Attack");
+        rightOption_Special = GameObject.Find("rightOption_Special");
+        rightOption_Items = GameObject.Find("rightOption_Items");
+        lbl_BodyPoints = GameObject.Find("lbl_BodyPoints").GetComponent<TMP_Text>();
+        lbl_Soak = GameObject.Find("lbl_Soak").GetComponent<TMP_Text>();
+        lbl_Status = GameObject.Find("lbl_Status").GetComponent<TMP_Text>();
+        whosOnFirst = GameObject.Find("whosOnFirst").GetComponent<TMP_Text>();
+        lbl_Title = GameObject.Find("lbl_Title").GetComponent<TMP_Text>();
+        desc_box = GameObject.Find("desc_box");
+        desc_title = GameObject.Find("desc_title").GetComponent<TMP_Text>();
+        desc_text = GameObject.Find("desc_text").GetComponent<TMP_Text>();
+
+        inventory = PersistentData.Instance.InventoryItems;
+        party = CharacterClass.LoadFromCSV(CombatantsCSV);
+        foreach (CharacterClass c in party)
+        {
+            GameObject.Find(c.UID).GetComponent<ClickableUnit>().character = c;
+        }
+        currentPartyMember = party.Count - 1;
+        RunEvents(3);
+    }
+
     void UpdateIndices()
     {
         for (var i = 0; i < party.Count; i++)
@@ -276,6 +323,7 @@ public class Events_Combat : SceneEvents
                 break;
             case 2: //defend
                 if( party[currentPartyMember].CurrentRange != Range.Withdrawn) { party[currentPartyMember].IsDefending = true; party[currentPartyMember].Speed--; }//only want to be able to do this if on a position you can attack from
+                if (party[currentPartyMember].IsDefending) { party[currentPartyMember].DefendAmount = party[currentPartyMember].Dodge.Avg(); }//the dodge roll adds DefendAmount until this unit's next turn
                 acceptingUserInput = false;
                 ReadyToEndTurn = true;
                 break;
