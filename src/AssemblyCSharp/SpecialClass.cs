@@ -105,7 +105,6 @@ using System.Collections.Generic;
 
         public void DoEnd(CharacterClass target)
         {
-            currentDurationRemaining = 0;
             Debug.Log(target.Name + " is no longer affected by " + Name);
         }
 

@@ -1,5 +1,3 @@
-using UnityEngine;
-
     public class WeaponClass
     {
         public string Name = "";

@@ -67,7 +67,7 @@ namespace UnityEngine
 
         static bool Live(Behaviour b)
         {
-            return b.enabled && !b.gameObject.destroyed && b.gameObject.activeInHierarchy && objects.Contains(b.gameObject);
+            return b.enabled && b.gameObject.activeInHierarchy && objects.Contains(b.gameObject);
         }
 
         public static void Frame()
@@ -90,7 +90,7 @@ namespace UnityEngine
             }
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (c.owner.gameObject.destroyed || !objects.Contains(c.owner.gameObject)) coroutines.Remove(c);
+                if (!objects.Contains(c.owner.gameObject)) coroutines.Remove(c);
                 else if (Time.time >= c.resumeAt) Step(c);
             }
             foreach (KeyValuePair<Object, float> d in new List<KeyValuePair<Object, float>>(toDestroy))
