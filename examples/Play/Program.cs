@@ -36,14 +36,17 @@ public static class Program
         return 0;
     }
 
+    const string Commands = "commands: hover NAME, mouse X Y, click, rclick, wait SECONDS, where NAME, size W H, quit";
+
     public static void Run(string line)
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0) return;
-        GameObject g = w.Length > 1 ? GameObject.Find(w[1]) : null;
+        Array.Resize(ref w, 3);
+        GameObject g = w[1] == null ? null : GameObject.Find(w[1]);
         if ((w[0] == "hover" || w[0] == "where") && g == null)
         {
-            Console.WriteLine("nothing named " + (w.Length > 1 ? w[1] : "") + " is shown");
+            Console.WriteLine("nothing named " + w[1] + " is shown");
             return;
         }
         if (w[0] == "hover") Mouse(Point(g));
@@ -68,13 +71,15 @@ public static class Program
             Screen.height = (int)Number(w[2]);
             Engine.Play(0.1f);
         }
-        else Console.WriteLine("commands: hover NAME, mouse X Y, click, rclick, wait SECONDS, where NAME, size W H, quit");
+        else Console.WriteLine(Commands);
         Show();
     }
 
     static float Number(string s)
     {
-        return float.Parse(s, CultureInfo.InvariantCulture);
+        float number;
+        if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out number)) Console.WriteLine(Commands);
+        return number;
     }
 
     static void Mouse(Vector3 at)

@@ -21,7 +21,7 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
-        public float magnitude { get { return (float)System.Math.Sqrt(x * x + y * y); } }
+        internal float magnitude { get { return (float)System.Math.Sqrt(x * x + y * y); } }
 
         public static float Distance(Vector2 a, Vector2 b)
         {
@@ -111,7 +111,7 @@ namespace UnityEngine
             this.size = size;
         }
 
-        public bool Contains(Vector3 point)
+        internal bool Contains(Vector3 point)
         {
             return Mathf.Abs(point.x - center.x) <= size.x / 2 && Mathf.Abs(point.y - center.y) <= size.y / 2;
         }
