@@ -1,7 +1,6 @@
 // The host's scenes: each builds in code the objects that the game's scripts look up, with the
 // names they use, as the Unity scene holds them, with the controllers, prefab and blank art.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
@@ -111,7 +110,7 @@ public static class Scenes
             Transform panel = Ui(panels[i], canvas, 400, 100, 260, 200).transform;
             for (int j = 0; j < rows[i].Length; j++)
             {
-                Option(rows[i][j], panel, 400, 175 - 30 * j, double.Parse((i + 1) + "." + (j + 1), CultureInfo.InvariantCulture), i == 0 ? rows[i][j].Substring(12) : "");
+                Option(rows[i][j], panel, 400, 175 - 30 * j, double.Parse((i + 1) + "." + (j + 1), CultureInfo.InvariantCulture), i == 0 ? rows[i][j].Substring("rightOption_".Length) : "");
             }
         }
 
