@@ -230,8 +230,9 @@ namespace UnityEngine
 
         internal bool Holds(Vector2 point)
         {
-            Vector2 p = (Vector2)position + new Vector2(rect.x, rect.y);
-            return point.x >= p.x && point.x <= p.x + sizeDelta.x && point.y >= p.y && point.y <= p.y + sizeDelta.y;
+            Vector3[] c = new Vector3[4];
+            GetWorldCorners(c);
+            return point.x >= c[0].x && point.x <= c[2].x && point.y >= c[0].y && point.y <= c[2].y;
         }
     }
 }

@@ -32,18 +32,28 @@ static class Host
     // Runs the commands; returns what the host printed. A script's exception fails the test.
     public static string Do(params string[] commands)
     {
+        string output = Logged(() =>
+        {
+            foreach (string c in commands) Program.Run(c);
+        });
+        Assert.False(output.Contains("Exception"), output);
+        return output;
+    }
+
+    // What an action wrote to the console.
+    public static string Logged(Action action)
+    {
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
         Console.SetOut(output);
         try
         {
-            foreach (string c in commands) Program.Run(c);
+            action();
         }
         finally
         {
             Console.SetOut(console);
         }
-        Assert.False(output.ToString().Contains("Exception"), output.ToString());
         return output.ToString();
     }
 

@@ -7,22 +7,6 @@ using Xunit;
 
 public class RulesTests
 {
-    static string Logged(Action action)
-    {
-        StringWriter output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     [Fact]
     public void LoadFromCSVReadsEveryCombatantWithSpecialsAndWeapons()
     {
@@ -48,10 +32,10 @@ public class RulesTests
     [Fact]
     public void LoadFromCSVRejectsTooFewRowsAndAMismatchedRow()
     {
-        string log = Logged(() => Assert.Empty(CharacterClass.LoadFromCSV(new TextAsset("UID,NAME"))));
+        string log = Host.Logged(() => Assert.Empty(CharacterClass.LoadFromCSV(new TextAsset("UID,NAME"))));
         Assert.Contains("not enough rows", log);
 
-        log = Logged(() => Assert.Empty(CharacterClass.LoadFromCSV(new TextAsset("UID,NAME,ACTIVE\na,A,1\nb,B\n"))));
+        log = Host.Logged(() => Assert.Empty(CharacterClass.LoadFromCSV(new TextAsset("UID,NAME,ACTIVE\na,A,1\nb,B\n"))));
         Assert.Contains("3 columns in header, but 2 columns in row 2", log);
     }
 
@@ -61,7 +45,7 @@ public class RulesTests
         foreach (string bad in new[] { "3", "xD2" })
         {
             Dice d = null;
-            Assert.Contains("Invalid dice format", Logged(() => d = new Dice(bad)));
+            Assert.Contains("Invalid dice format", Host.Logged(() => d = new Dice(bad)));
             Assert.Equal(0, d.Max());
         }
     }
