@@ -25,7 +25,7 @@ public class Typewriter : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!GameObject.Find("dText").activeInHierarchy || tm == null)
+        if (!gameObject.activeInHierarchy || tm == null)
         {
             return;
         }

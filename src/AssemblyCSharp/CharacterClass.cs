@@ -150,6 +150,9 @@ using System.Collections.Generic;
             else if (s.Equals("HACK")) return Wit.Roll() + Hack.Roll();
             else if (s.Equals("CRAFT")) return Wit.Roll() + Craft.Roll();
 
+            else if (s.Equals("CHARM")) return Charm.Roll();
+            else if (s.Equals("SPEECH")) return Charm.Roll() + Speech.Roll();
+
             else if (s.Equals("TK")) return Mathf.Max(new int[] { Wit.Avg(), Might.Avg(), Charm.Avg(), Agility.Avg() }) + TK.Roll();
             else
             {
@@ -179,6 +182,9 @@ using System.Collections.Generic;
             else if (s.Equals("HACK")) return Wit.Min() + Hack.Min();
             else if (s.Equals("CRAFT")) return Wit.Min() + Craft.Min();
 
+            else if (s.Equals("CHARM")) return Charm.Min();
+            else if (s.Equals("SPEECH")) return Charm.Min() + Speech.Min();
+
             else if (s.Equals("TK")) return Mathf.Max(new int[] { Wit.Min(), Might.Min(), Charm.Min(), Agility.Min() }) + TK.Min();
             else
             {
@@ -207,6 +213,9 @@ using System.Collections.Generic;
             else if (s.Equals("MEDICINE")) return Wit.Max() + Medicine.Max();
             else if (s.Equals("HACK")) return Wit.Max() + Hack.Max();
             else if (s.Equals("CRAFT")) return Wit.Max() + Craft.Max();
+
+            else if (s.Equals("CHARM")) return Charm.Max();
+            else if (s.Equals("SPEECH")) return Charm.Max() + Speech.Max();
 
             else if (s.Equals("TK")) return Mathf.Max(new int[] { Wit.Max(), Might.Max(), Charm.Max(), Agility.Max() }) + TK.Max();
             else
@@ -252,7 +261,7 @@ using System.Collections.Generic;
             List<CharacterClass> myList = new List<CharacterClass>();
 
             int index = 0;
-            string[] split = csv.text.Split('\n');
+            string[] split = csv.text.Trim().Split('\n');
             if (split.Length < 2)
             {
                 Debug.Log("Invalid CSV file- not enough rows!");
@@ -262,7 +271,7 @@ using System.Collections.Generic;
             string[] headerColumns = split[0].Trim().ToUpper().Split(',');
             string[] rowColumns;
 
-            for (int i = 1; i < split.Length - 1; i++)
+            for (int i = 1; i < split.Length; i++)
             {
                 rowColumns = split[i].Trim().Split(',');
                 if (rowColumns.Length != headerColumns.Length)

@@ -105,7 +105,7 @@ using System.Collections.Generic;
             {
                 target.BodyPoints = Mathf.Max(target.Might.Value.Max() / 5, 3);
                 (new SpecialClass(SpecialClass.SpecialList["Healing"])).DoStart(target, source, 0.75f);
-                GameObject.Find(source.UID).GetComponent<Animator>().SetInteger("state", 0);
+                GameObject.Find(target.UID).GetComponent<Animator>().SetInteger("state", 0);
             }
             else if (Name.Equals("Bandages"))
             {

@@ -101,6 +101,15 @@ public class CombatTests
         Host.Do("hover optionDefend", "click");
         Host.TurnOf("Mia");
         Assert.Contains("Thug.lbl_results: hit! | 100% Soaked! | no damage!", Attack("rightOption_Attack1", "thug"));
+
+        Host.Load(() =>
+        {
+            Scenes.Combat();
+            GameObject.Find("Events").GetComponent<Events_Combat>().CombatantsCSV = new TextAsset("UID,NAME,ACTIVE,ISENEMY,BODYPOINTS,CURRENTRANGE,SPECIAL1,SPECIAL2,SPECIAL3\n"
+                + "rex,Rex,1,0,5,3,,,\nmia,Mia,1,0,5,3,,,\nthug,Thug,1,1,5,3,,,\ngoon,Goon,1,1,5,3,,,\n");
+        }, 1);
+        Host.TurnOf("Rex");
+        Assert.Contains("Thug.lbl_results: hit! | 0% Soaked! | no damage!", Attack("rightOption_Attack3", "thug"));
     }
 
     [Fact]
@@ -160,6 +169,13 @@ public class CombatTests
         Assert.True(Host.Unit("goon").isAffectedBy("Burning"));
         Assert.Equal(12, Host.Unit("mia").BodyPoints);
         Assert.Equal(2, Quantity("Molotov"));
+
+        Host.Load(Scenes.Combat, 1);
+        PersistentData.Instance.InventoryItems.RemoveRange(1, 8);
+        PersistentData.Instance.InventoryItems[0].Quantity = 1;
+        UseItem("rightOption_Item1");
+        Assert.Equal(0, Quantity("Molotov"));
+        Assert.Equal("Rex", Host.Text("lbl_Title"));
     }
 
     [Fact]
@@ -184,6 +200,12 @@ public class CombatTests
         Assert.Equal(4, Host.Unit("mia").BodyPoints);
         Assert.False(Host.Unit("mia").isAffectedBy("Bleed"));
         Assert.Equal(0, Quantity("Bandages"));
+
+        Animator rex = GameObject.Find("rex").GetComponent<Animator>();
+        Host.Unit("rex").BodyPoints = 0;
+        rex.SetInteger("state", 1);
+        new InventoryItemClass("Smelling Salts", 1).DoUse(Host.Unit("rex"), Host.Unit("mia"));
+        Assert.Equal(0, rex.GetInteger("state"));
     }
 
     [Fact]
@@ -216,6 +238,12 @@ public class CombatTests
         Assert.Contains("Goon plans to attack Mia with Pistol...", output);
         Assert.DoesNotContain("attack Rex", output);
         Assert.Matches(@"Attack:\d+ Defend:\d+\s+Mia.lbl_results: (hit|CRIT|Miss)", output);
+
+        Host.Do("hover optionPosition", "click", "hover rightOption_Withdraw", "click");
+        Host.TurnOf("Rex");
+        output = Host.Do("hover optionDefend", "click") + Host.TurnOf("Rex");
+        Assert.Contains("lbl_Title: Goon", output);
+        Assert.DoesNotContain("Attack:", output);
     }
 
     [Fact]

@@ -90,6 +90,20 @@ public class ExploreTests
     }
 
     [Fact]
+    public void ATypewriterTypesOutItsOwnText()
+    {
+        Host.Load(Scenes.Explore, 1);
+        TMPro.TMP_Text caption = new GameObject("caption", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+        Typewriter typewriter = caption.gameObject.AddComponent<Typewriter>();
+        typewriter.TimeInterval = 0.04f;
+        Host.Do("wait 0.1");
+
+        typewriter.setText("Night falls.");
+        Host.Do("wait 0.2");
+        Assert.InRange(caption.maxVisibleCharacters, 1, 11);
+    }
+
+    [Fact]
     public void NoClickWalksWhileTheDialogueIsOpen()
     {
         Host.Load(Scenes.Explore, 1);

@@ -27,6 +27,19 @@ public class RulesTests
         Assert.Equal("Pistol", mia.EquippedWeaponRange.Name);
         Assert.Equal("Stunned", mia.EquippedWeaponThrow.ApplySpecial);
         Assert.Equal("", party[0].EquippedWeaponRange.Name);
+        Assert.Equal(4, CharacterClass.LoadFromCSV(new TextAsset(File.ReadAllText(Scenes.Data("combat.csv")).TrimEnd())).Count);
+    }
+
+    [Fact]
+    public void CharmAndSpeechRollWithCharm()
+    {
+        CharacterClass c = new CharacterClass();
+        c.Charm.Value = "2D0";
+        c.Speech.Value = "1D1";
+        Assert.Equal(12, c.MaxSkill("charm"));
+        Assert.Equal(4, c.MinSkill("Speech"));
+        Assert.Equal(19, c.MaxSkill("SPEECH"));
+        Assert.True(c.RollSkill("Speech") >= 4);
     }
 
     [Fact]

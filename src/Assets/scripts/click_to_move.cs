@@ -132,6 +132,7 @@ public class click_to_move : MonoBehaviour
     private void StartNewPath(Vector2[] vectorList) {
         vList = vectorList;
         if(vList == null) {
+            anim.SetBool("moving", false);
             return;
         }
         startNewDest = false;

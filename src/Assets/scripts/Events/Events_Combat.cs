@@ -367,6 +367,7 @@ public class Events_Combat : SceneEvents
                 {
                     return party[x].likelihood.CompareTo(party[y].likelihood);
                 });
+                if (EnemyTargets.Count == 0) { EnemyTurnActive = false; ReadyToEndTurn = true; break; }//no one in reach: wait
                 EnemyTargetsCycle = EnemyTargets.Count - 1;
                 party[currentPartyMember].ListOfTargetIndices.Clear();
                 party[currentPartyMember].ListOfTargetIndices.Add(EnemyTargets[EnemyTargetsCycle]);
@@ -798,7 +799,7 @@ public class Events_Combat : SceneEvents
                             party[index].BodyPoints -= damageDone;
                             string text = "";
                             if (DamageDealt.crit && damageDone > 0) { text = "<size=48>CRIT!</size>\n"; } else { text = "hit!\n"; }
-                            text += "" + Mathf.Min(100, (dr * 100/(int)DamageDealt)) + "% Soaked!\n";
+                            text += "" + Mathf.Min(100, (dr * 100/Mathf.Max(1, (int)DamageDealt))) + "% Soaked!\n";
                             if(damageDone > 0) { text += "-" + damageDone + " BP!"; }
                             else { text += "no damage!"; }
                             GameObject.Find(party[index].UID).GetComponent<ClickableUnit>().setResultText(text);
@@ -1226,7 +1227,7 @@ public class Events_Combat : SceneEvents
                 {
                     int selectedIndex = (int)(MouseHover.SelectedOption * 10) - 40;
                     if(PlanningItemPhase) { selectedIndex = (int)(clickedOption * 10) - 40; }
-                    if((inventory.Count!= 0 && TopOfInventoryList != 0 && MouseHover.SelectedOption == 4.1) || (inventory.Count >= 5 && !(TopOfInventoryList == 0 && inventory.Count == 5 || TopOfInventoryList + 5 == inventory.Count) && MouseHover.SelectedOption == 4.5))
+                    if((inventory.Count!= 0 && TopOfInventoryList != 0 && MouseHover.SelectedOption == 4.1) || (inventory.Count >= 5 && !(TopOfInventoryList == 0 && inventory.Count == 5 || TopOfInventoryList + 5 == inventory.Count) && MouseHover.SelectedOption == 4.5) || TopOfInventoryList + selectedIndex > inventory.Count)
                     {
                         showDescriptionBox = false;
                         lbl_Title.text = "" + party[currentPartyMember].Name;
