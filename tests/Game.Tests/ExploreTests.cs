@@ -122,8 +122,8 @@ public class ExploreTests
         float bottom = Anchored("rText_opt3").y;
         OpenTheGuardsDialogue();
 
-        Assert.Equal((top + bottom) * 1 / 3, Anchored("rText_opt1").y);
-        Assert.Equal((top + bottom) * 2 / 3, Anchored("rText_opt2").y);
+        Assert.Equal(top + (bottom - top) * 1 / 3, Anchored("rText_opt1").y);
+        Assert.Equal(top + (bottom - top) * 2 / 3, Anchored("rText_opt2").y);
         Assert.Equal(Anchored("rText_opt1").x, Anchored("dText").x);
         Host.Do("click", "hover rText_opt1", "click");
         Assert.Equal((top + bottom) / 2, Anchored("rText_opt1").y);

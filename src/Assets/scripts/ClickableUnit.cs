@@ -128,7 +128,7 @@ public class ClickableUnit : MonoBehaviour
                     var medDmg = character.Might.Value.Add(character.EquippedWeaponMelee.Damage);
                     output += medDmg.Avg() + "</b>\n";
                 } else {
-                    output += character.EquippedWeaponMelee.Damage.Avg() + "</b>\n";
+                    output += character.EquippedWeaponRange.Damage.Avg() + "</b>\n";
                 }
                 
             }
@@ -136,7 +136,7 @@ public class ClickableUnit : MonoBehaviour
         }
 
         output += "<b>status:</b> ";
-        if(character.AffectedBySpecials.Count > 0 && character.BodyPoints > 0) {
+        if(character.AffectedBySpecials.Exists(delegate (SpecialClass sp) { return sp.currentDurationRemaining > 0; }) && character.BodyPoints > 0) {
             foreach(var special in character.AffectedBySpecials) {
                 if(special.currentDurationRemaining > 0) {
                     output += "\n    " + special.Name.ToLower() + " <sprite name=wait> " + special.currentDurationRemaining;

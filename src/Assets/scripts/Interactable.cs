@@ -70,6 +70,7 @@ public class Interactable : MonoBehaviour
     {
         if(handCursor.width != Mathf.Round(Screen.width * 0.063f)) {
             int tmp = (int)Mathf.Round(Screen.width * 0.063f);
+            if (handCursor != originalHandCursorTex) { Destroy(handCursor); }
             handCursor = new Texture2D(tmp, tmp, TextureFormat.RGBA32, false);
             VacuumShaders.TextureExtensions.TextureResizePro.ResizePro(originalHandCursorTex, tmp, tmp, ref handCursor);
         }

@@ -161,7 +161,8 @@ public class click_to_move : MonoBehaviour
         };
         lineObject.AddComponent<LineRenderer>();
         var lineRenderer = lineObject.GetComponent<LineRenderer>();
-        lineRenderer.material = new Material(DebugLineShader);
+        var lineMaterial = new Material(DebugLineShader);
+        lineRenderer.material = lineMaterial;
         lineRenderer.startColor = color;
         lineRenderer.endColor = color;
         lineRenderer.startWidth = 0.1f;
@@ -169,6 +170,7 @@ public class click_to_move : MonoBehaviour
         lineRenderer.SetPosition(0, start);
         lineRenderer.SetPosition(1, end);
         Destroy(lineObject, duration);
+        Destroy(lineMaterial, duration);
     }
 
 }

@@ -18,7 +18,7 @@ public class handleDialogue : MonoBehaviour
     GameObject option2;
     GameObject option3;
 
-    bool showFirstTime = true;
+    bool showFirstTime = false;
 
 
     public static handleDialogue Instance;
@@ -67,12 +67,12 @@ public class handleDialogue : MonoBehaviour
         if(numOptions == 1) {
             option1.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, (optionsTop + optionsBottom)/ 2);
         } else if (numOptions == 2) {
-            option1.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, ((optionsTop + optionsBottom) * 1 / 3));
-            option2.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, ((optionsTop + optionsBottom) *2 / 3));
+            option1.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, optionsTop + ((optionsBottom - optionsTop) * 1 / 3));
+            option2.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, optionsTop + ((optionsBottom - optionsTop) *2 / 3));
         } else if (numOptions == 3) {
-            option1.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, ((optionsTop + optionsBottom) * 1 / 4));
-            option2.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, ((optionsTop + optionsBottom) * 2 / 4));
-            option3.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, ((optionsTop + optionsBottom) * 3 / 4));
+            option1.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, optionsTop + ((optionsBottom - optionsTop) * 1 / 4));
+            option2.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, optionsTop + ((optionsBottom - optionsTop) * 2 / 4));
+            option3.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, optionsTop + ((optionsBottom - optionsTop) * 3 / 4));
         }
 
         dText.GetComponent<RectTransform>().anchoredPosition = new Vector2(left, dText.GetComponent<RectTransform>().anchoredPosition.y);

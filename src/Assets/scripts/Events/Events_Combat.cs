@@ -341,11 +341,11 @@ public class Events_Combat : SceneEvents
                         t.likelihood = 1f;
                         if(CurrentMood == AI_Mood.Aggressive)
                         {
-                            t.likelihood *= ((1f - (float)t.BodyPoints / (float)(t.Might.Value.Max() + party[currentPartyMember].BodyPointsTemporaryIncrease)) * 5f) * ((float)UnityEngine.Random.Range(8, 20)/10f);
+                            t.likelihood *= ((1f - (float)t.BodyPoints / (float)(t.Might.Value.Max() + t.BodyPointsTemporaryIncrease)) * 5f) * ((float)UnityEngine.Random.Range(8, 20)/10f);
                         }
                         else if (CurrentMood == AI_Mood.Passive)
                         {
-                            t.likelihood *= (((float)t.BodyPoints / (float)(t.Might.Value.Max() + party[currentPartyMember].BodyPointsTemporaryIncrease)) * 5f) * ((float)UnityEngine.Random.Range(8, 20) / 10f);
+                            t.likelihood *= (((float)t.BodyPoints / (float)(t.Might.Value.Max() + t.BodyPointsTemporaryIncrease)) * 5f) * ((float)UnityEngine.Random.Range(8, 20) / 10f);
                         }
                         else if (CurrentMood == AI_Mood.Neutral)
                         {
