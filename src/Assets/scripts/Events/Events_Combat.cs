@@ -649,7 +649,6 @@ public class Events_Combat : SceneEvents
             {
                 lbl_Status.text = "";
             }
-            if (true)
             {
                 bool AnimatorsComplete = true;
                 int countParty = 0, countEnemy = 0;
@@ -668,14 +667,14 @@ public class Events_Combat : SceneEvents
                     {
                         ani.SetTrigger("trigger_hit");
                         c.previousBodyPoints = c.BodyPoints;
-                        AnimatorsComplete = AnimatorsComplete ? false : false;
+                        AnimatorsComplete = false;
                     }
                     else if (c.previousBodyPoints > c.BodyPoints && c.BodyPoints <= 0)
                     {
                         ani.SetInteger("state", 1);
                         c.BodyPoints = 0;
                         c.previousBodyPoints = c.BodyPoints;
-                        AnimatorsComplete = AnimatorsComplete ? false : false;
+                        AnimatorsComplete = false;
                     }
                     else if (c.previousBodyPoints < c.BodyPoints)
                     {
@@ -692,7 +691,7 @@ public class Events_Combat : SceneEvents
                     if (c.AnimatingEffect != SpecialEffect.None) 
                     { 
                         SpecialEffectAnimationInProgress = true; 
-                        AnimatorsComplete = AnimatorsComplete ? false : false;
+                        AnimatorsComplete = false;
                     }
                     AnimatorsComplete = AnimatorsComplete && c.AnimatingEffect == SpecialEffect.None;
 
@@ -1088,7 +1087,7 @@ public class Events_Combat : SceneEvents
         optionAttack.isSelected = ((int)clickedOption == 2);
         optionSpecial.isSelected = ((int)clickedOption == 3);
         optionItem.isSelected = ((int)clickedOption == 4);
-        optionDefend.isSelected = (false);
+        optionDefend.isSelected = false;
 
     }
 
