@@ -217,7 +217,7 @@ public class ClickableUnit : MonoBehaviour
             initDone = true;
             oldBP = character.BodyPoints;
             lbl_name.text = character.Name;
-            lbl_health.SetValue(Mathf.Min(1, (((float)character.BodyPoints / ((float)character.Might.Max() + (float)character.BodyPointsTemporaryIncrease)))));
+            lbl_health.SetValue(Mathf.Min(1, (float)character.BodyPoints / (character.Might.Max() + character.BodyPointsTemporaryIncrease)));
             UpdateStatusText();
             EffectAnim = gameObject.transform.Find("glow").GetComponent<Animator>();
 
@@ -227,7 +227,7 @@ public class ClickableUnit : MonoBehaviour
 
         if (initDone && character != null &&  oldBP != character.BodyPoints)
         {
-            lbl_health.SetValue(Mathf.Min(1, (((float)character.BodyPoints / ((float)character.Might.Max() + (float)character.BodyPointsTemporaryIncrease)))));
+            lbl_health.SetValue(Mathf.Min(1, (float)character.BodyPoints / (character.Might.Max() + character.BodyPointsTemporaryIncrease)));
             UpdateStatusText();
             oldBP = character.BodyPoints;
         }
@@ -252,7 +252,7 @@ public class ClickableUnit : MonoBehaviour
                     previouslyNoAnimation = true;
                     currentlyWaiting = true;
                     
-                    gameObject.transform.Find(("glow")).GetComponent<SpriteRenderer>().color = new Color(0,0,0,0);
+                    gameObject.transform.Find("glow").GetComponent<SpriteRenderer>().color = new Color(0,0,0,0);
 
                     StartCoroutine(WaitToEndAnimation(0.75f));
 
@@ -262,7 +262,7 @@ public class ClickableUnit : MonoBehaviour
 
             if(!previouslyNoAnimation) {
                 if(!EffectAnim.GetCurrentAnimatorStateInfo(0).IsName("base.effect_none")) {
-                    var sprite = gameObject.transform.Find(("glow")).GetComponent<SpriteRenderer>();
+                    var sprite = gameObject.transform.Find("glow").GetComponent<SpriteRenderer>();
                     float timeAnimated = EffectAnim.GetCurrentAnimatorStateInfo(0).normalizedTime;
                     if(timeAnimated < 0.2) {
                         if(character.AnimatingEffect == SpecialEffect.Good) {

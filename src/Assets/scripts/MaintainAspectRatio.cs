@@ -20,14 +20,14 @@ public class MaintainAspectRatio : MonoBehaviour
         if (lastWidth != width)
         {
             int newHeight = width * 4 / 5;
-            Screen.SetResolution(width, (int)(Mathf.Round(newHeight)), false);
+            Screen.SetResolution(width, newHeight, false);
             height = newHeight;
             lastHeight = newHeight;
         }
         else if (lastHeight != height)
         {
             int newWidth = height * 5 / 4;
-            Screen.SetResolution((int)(Mathf.Round(newWidth)), height, false);
+            Screen.SetResolution(newWidth, height, false);
             width = newWidth;
             lastWidth = newWidth;
         }

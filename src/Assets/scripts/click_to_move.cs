@@ -75,11 +75,11 @@ public class click_to_move : MonoBehaviour
             clicked = false;
 
             if(!startNewDest) {
-                GameObject.Find("bg").GetComponent<PolyNav2D>().FindPath((Vector2)transform.position + FootOffset, (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), (System.Action<Vector2[]>)StartNewPath);
+                GameObject.Find("bg").GetComponent<PolyNav2D>().FindPath((Vector2)transform.position + FootOffset, (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), StartNewPath);
                 vectorIndex = 1;
                 interactableAtDestination = null;
             } else {
-                GameObject.Find("bg").GetComponent<PolyNav2D>().FindPath((Vector2)transform.position + FootOffset, externalDestination, (System.Action<Vector2[]>)StartNewPath);
+                GameObject.Find("bg").GetComponent<PolyNav2D>().FindPath((Vector2)transform.position + FootOffset, externalDestination, StartNewPath);
                 vectorIndex = 1;
             }
         }

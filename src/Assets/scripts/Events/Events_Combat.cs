@@ -256,7 +256,7 @@ public class Events_Combat : SceneEvents
                     hb.animateBar = false;
                     GameObject.Find("Bar").GetComponent<BarViewColor>().flashOnGain = false;
                     GameObject.Find("Bar").GetComponent<BarViewColor>().flashOnLoss = false;
-                    hb.SetValue(Mathf.Min(1f, (float)party[currentPartyMember].BodyPoints / (float)(party[currentPartyMember].Might.Max() + party[currentPartyMember].BodyPointsTemporaryIncrease)), false);
+                    hb.SetValue(Mathf.Min(1f, (float)party[currentPartyMember].BodyPoints / (party[currentPartyMember].Might.Max() + party[currentPartyMember].BodyPointsTemporaryIncrease)), false);
                     lbl_BodyPoints.text = "body points: " + party[currentPartyMember].BodyPoints + "/" + (party[currentPartyMember].Might.Value.Max() + party[currentPartyMember].BodyPointsTemporaryIncrease);
                     Dice DamageReduction = party[currentPartyMember].Might.Value.Add(party[currentPartyMember].Soak.Value);
                     lbl_Soak.text = "soak <sprite name=soak>: " + DamageReduction.Min() + "-" + DamageReduction.Max() + " (average:" + DamageReduction.Avg() + ")";
@@ -341,23 +341,23 @@ public class Events_Combat : SceneEvents
                         t.likelihood = 1f;
                         if(CurrentMood == AI_Mood.Aggressive)
                         {
-                            t.likelihood *= ((1f - (float)t.BodyPoints / (float)(t.Might.Value.Max() + t.BodyPointsTemporaryIncrease)) * 5f) * ((float)UnityEngine.Random.Range(8, 20)/10f);
+                            t.likelihood *= ((1f - (float)t.BodyPoints / (t.Might.Value.Max() + t.BodyPointsTemporaryIncrease)) * 5f) * (UnityEngine.Random.Range(8, 20)/10f);
                         }
                         else if (CurrentMood == AI_Mood.Passive)
                         {
-                            t.likelihood *= (((float)t.BodyPoints / (float)(t.Might.Value.Max() + t.BodyPointsTemporaryIncrease)) * 5f) * ((float)UnityEngine.Random.Range(8, 20) / 10f);
+                            t.likelihood *= (((float)t.BodyPoints / (t.Might.Value.Max() + t.BodyPointsTemporaryIncrease)) * 5f) * (UnityEngine.Random.Range(8, 20) / 10f);
                         }
                         else if (CurrentMood == AI_Mood.Neutral)
                         {
-                            t.likelihood *= (UnityEngine.Random.Range(1, 6) * ((float)UnityEngine.Random.Range(8, 20) / 10f));
+                            t.likelihood *= (UnityEngine.Random.Range(1, 6) * (UnityEngine.Random.Range(8, 20) / 10f));
                         }
                         if(CurrentFocus == AI_Focus.Melee && t.CurrentRange == Range.Melee || CurrentFocus == AI_Focus.Ranged && t.CurrentRange == Range.Ranged)
                         {
-                            t.likelihood *= (UnityEngine.Random.Range(1, 6) * ((float)UnityEngine.Random.Range(8, 20) / 10f));
+                            t.likelihood *= (UnityEngine.Random.Range(1, 6) * (UnityEngine.Random.Range(8, 20) / 10f));
                         }
                         else if (CurrentFocus == AI_Focus.Melee && t.CurrentRange == Range.Ranged || CurrentFocus == AI_Focus.Ranged && t.CurrentRange == Range.Melee)
                         {
-                            t.likelihood /= (UnityEngine.Random.Range(1, 6) * ((float)UnityEngine.Random.Range(8, 20) / 10f));
+                            t.likelihood /= (UnityEngine.Random.Range(1, 6) * (UnityEngine.Random.Range(8, 20) / 10f));
                         }
                         if(t.likelihood > 0) { EnemyTargets.Add(i); }
                         if(t.likelihood > maxLikelihood) { maxLikelihood = t.likelihood; }
