@@ -42,8 +42,8 @@ public class ClickableUnit : MonoBehaviour
         RectTransform CanvasRect = GameObject.Find("Canvas").GetComponent<RectTransform>();
         Vector2 proportionalPosition = new Vector2(viewportPosition.x * CanvasRect.rect.width * CanvasRect.localScale.x, viewportPosition.y * CanvasRect.rect.height * CanvasRect.localScale.y);
 
-        var unitBox = Resources.Load("combat_UnitBox") as GameObject;
-        this.unitBox = Instantiate(unitBox, proportionalPosition, Quaternion.identity, GameObject.Find("Canvas").transform);
+        var unitBoxPrefab = Resources.Load("combat_UnitBox") as GameObject;
+        this.unitBox = Instantiate(unitBoxPrefab, proportionalPosition, Quaternion.identity, GameObject.Find("Canvas").transform);
         this.unitBox.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
         this.unitBox.SetActive(false);
 

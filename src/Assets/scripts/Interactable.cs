@@ -69,10 +69,10 @@ public class Interactable : MonoBehaviour
     void Update()
     {
         if(handCursor.width != Mathf.Round(Screen.width * 0.063f)) {
-            int tmp = (int)Mathf.Round(Screen.width * 0.063f);
+            int cursorSize = (int)Mathf.Round(Screen.width * 0.063f);
             if (handCursor != originalHandCursorTex) { Destroy(handCursor); }
-            handCursor = new Texture2D(tmp, tmp, TextureFormat.RGBA32, false);
-            VacuumShaders.TextureExtensions.TextureResizePro.ResizePro(originalHandCursorTex, tmp, tmp, ref handCursor);
+            handCursor = new Texture2D(cursorSize, cursorSize, TextureFormat.RGBA32, false);
+            VacuumShaders.TextureExtensions.TextureResizePro.ResizePro(originalHandCursorTex, cursorSize, cursorSize, ref handCursor);
         }
     }
 

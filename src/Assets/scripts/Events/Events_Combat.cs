@@ -197,7 +197,7 @@ public class Events_Combat : SceneEvents
                     //sort party by speed to find out what order we're going in
                     ReadyToEndTurn = false;
                     timeToWait = 1;
-                    int EnemyFirstTurn = currentPartyMember;
+                    int previousPartyMember = currentPartyMember;
                     do
                     {
                         currentPartyMember++;
@@ -210,8 +210,8 @@ public class Events_Combat : SceneEvents
                             });
                             UpdateIndices();
                         }
-                    } while (party[currentPartyMember].BodyPoints <= 0 && currentPartyMember != EnemyFirstTurn); 
-                    if(EnemyFirstTurn == currentPartyMember) { PersistentData.Quit();  }//everyone died somehow
+                    } while (party[currentPartyMember].BodyPoints <= 0 && currentPartyMember != previousPartyMember); 
+                    if(previousPartyMember == currentPartyMember) { PersistentData.Quit();  }//everyone died somehow
                     //remove 1 from cooldown
                     for(int i =0; i < party.Count; i++)
                     {
@@ -228,13 +228,13 @@ public class Events_Combat : SceneEvents
 
                 showDescriptionBox = false;
                 SpecialEffectAnimationInProgress = false;
-                var canvas = GameObject.Find("DialogueBox");
-                var r1 = new Vector3[4];
-                canvas.GetComponent<RectTransform>().GetWorldCorners(r1);
+                var dialogue_box = GameObject.Find("DialogueBox");
+                var dialogue_corners = new Vector3[4];
+                dialogue_box.GetComponent<RectTransform>().GetWorldCorners(dialogue_corners);
                 var desc_corners = new Vector3[4];
                 desc_box.GetComponent<RectTransform>().GetWorldCorners(desc_corners);
                 var desc_height = desc_corners[1].y - desc_corners[0].y;
-                desc_box.GetComponent<RectTransform>().position = new Vector3(desc_box.GetComponent<RectTransform>().position.x, r1[1].y - (desc_height / 2f), 0);
+                desc_box.GetComponent<RectTransform>().position = new Vector3(desc_box.GetComponent<RectTransform>().position.x, dialogue_corners[1].y - (desc_height / 2f), 0);
                 desc_text.text = "";
                 desc_title.text = "";
                 party[currentPartyMember].ListOfTargetIndices.Clear();
@@ -1293,37 +1293,37 @@ public class Events_Combat : SceneEvents
     }
     private void DisplayDescriptionBox()
     {
-        var canvas = GameObject.Find("bg_options");
-        var r1 = new Vector3[4];
-        canvas.GetComponent<RectTransform>().GetWorldCorners(r1);
+        var options_bg = GameObject.Find("bg_options");
+        var options_corners = new Vector3[4];
+        options_bg.GetComponent<RectTransform>().GetWorldCorners(options_corners);
         var desc_corners = new Vector3[4];
         desc_box.GetComponent<RectTransform>().GetWorldCorners(desc_corners);
         var desc_height = desc_corners[1].y - desc_corners[0].y;
         if (showDescriptionBox && acceptingUserInput)
         {
-            if (desc_corners[0].y + (Time.deltaTime * (desc_height) * 8) < r1[1].y)
+            if (desc_corners[0].y + (Time.deltaTime * (desc_height) * 8) < options_corners[1].y)
             {
                 desc_box.GetComponent<RectTransform>().Translate(Vector3.up * Time.deltaTime * (desc_height) * 8);
             }
             else
             {
-                if (desc_corners[0].y != r1[1].y)
+                if (desc_corners[0].y != options_corners[1].y)
                 {
-                    desc_box.GetComponent<RectTransform>().position = new Vector3(desc_box.GetComponent<RectTransform>().position.x, r1[1].y + (desc_height / 2f), 0);
+                    desc_box.GetComponent<RectTransform>().position = new Vector3(desc_box.GetComponent<RectTransform>().position.x, options_corners[1].y + (desc_height / 2f), 0);
                 }
             }
         }
         else
         {
-            if (desc_corners[0].y - (Time.deltaTime * (desc_height) * 8) > r1[0].y)
+            if (desc_corners[0].y - (Time.deltaTime * (desc_height) * 8) > options_corners[0].y)
             {
                 desc_box.GetComponent<RectTransform>().Translate(Vector3.down * Time.deltaTime * (desc_height) * 8);
             }
             else
             {
-                if (desc_corners[0].y != r1[0].y)
+                if (desc_corners[0].y != options_corners[0].y)
                 {
-                    desc_box.GetComponent<RectTransform>().position = new Vector3(desc_box.GetComponent<RectTransform>().position.x, r1[0].y + (desc_height / 2f), 0);
+                    desc_box.GetComponent<RectTransform>().position = new Vector3(desc_box.GetComponent<RectTransform>().position.x, options_corners[0].y + (desc_height / 2f), 0);
                 }
             }
         }
